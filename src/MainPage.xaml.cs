@@ -902,7 +902,7 @@ namespace PhotoFrame
                     Stream str = dlg.OpenFile();
 
                     JpegEncoder enco = new JpegEncoder();
-                    enco.Quality = 100;
+                    enco.Quality = (sender as FunctionSetWindow)._iJPEGQuality;
                     ExtendedImage ext = wbitmap.ToImage();
                     enco.Encode(ext, str);
                     str.Close();

@@ -42,9 +42,9 @@ namespace Plugin
             {
                 for (string strLine; (strLine = Console.ReadLine()) != null;)
                     _lines.Add(strLine);
-                _lines.Add("quit");
+                _lines.CompleteAdding();
             }) { IsBackground = true }.Start();
-            FileDialog.ReadLine = () => _lines.Take();
+            FileDialog.ReadLine = () => _lines.TryTake(out string strPath, -1) ? strPath : "";
 
             Dispatcher dispatcher = new Dispatcher();
             SynchronizationContext.SetSynchronizationContext(dispatcher);
@@ -63,6 +63,8 @@ namespace Plugin
                     continue;
                 if (DateTime.Now < holdUntil || !_lines.TryTake(out string strLine))
                 {
+                    if (_lines.IsCompleted && DateTime.Now >= holdUntil)
+                        return;
                     dispatcher.RunOne(10);
                     continue;
                 }
@@ -72,8 +74,8 @@ namespace Plugin
                     continue;
                 if (words[0] == "quit")
                     return;
-                if (words[0] == "wait" && words.Length > 1)
-                    holdUntil = DateTime.Now.AddSeconds(double.Parse(words[1], CultureInfo.InvariantCulture));
+                if (words[0] == "wait" && words.Length > 1 && double.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double dSeconds))
+                    holdUntil = DateTime.Now.AddSeconds(dSeconds);
                 else
                     Run(() => Execute(words));
             }

@@ -47,11 +47,9 @@ namespace System.Windows
     {
         public RoutedPropertyChangedEventArgs(T oldValue, T newValue)
         {
-            OldValue = oldValue;
             NewValue = newValue;
         }
 
-        public T OldValue { get; }
         public T NewValue { get; }
     }
 

@@ -69,7 +69,7 @@ namespace PhotoFrame.Tests
 
         public string File(string strName) => Path.Combine(Folder, strName);
 
-        /// <summary>The output split at each page line: part i holds the open windows that show i printed.</summary>
+        /// <summary>The output split at each page line: part i holds the windows of show i and the page of show i - 1.</summary>
         public static string[] Shows(string strOutput) => strOutput.Split("\nMainPage\n");
 
         public static ImageResult Read(string strPath)

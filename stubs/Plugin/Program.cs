@@ -172,6 +172,11 @@ namespace Plugin
         /// <summary>Writes the bitmap to a PNG file.</summary>
         private static void Snap(BitmapSource bitmap, string strPath)
         {
+            if (bitmap == null)
+            {
+                Console.WriteLine("no bitmap shown");
+                return;
+            }
             using (Stream stream = File.Create(strPath))
                 new ImageWriter().WritePng(bitmap.ToRgba(), bitmap.PixelWidth, bitmap.PixelHeight, ColorComponents.RedGreenBlueAlpha, stream);
             Console.WriteLine("snapped " + strPath);

@@ -9,7 +9,7 @@ using StbImageSharp;
 namespace System.Windows.Media
 {
     public abstract class ImageSource { }
-    public enum Stretch { None, Fill, Uniform, UniformToFill }
+    public enum Stretch { Uniform, Fill }
     public abstract class Brush { }
 
     public class SolidColorBrush : Brush

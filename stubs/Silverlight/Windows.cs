@@ -57,20 +57,12 @@ namespace System.Windows
 
     public enum Visibility { Visible, Collapsed }
 
+    /// <summary>Nothing here lays elements out, so a margin is taken and not kept.</summary>
     public struct Thickness
     {
         public Thickness(double left, double top, double right, double bottom)
         {
-            Left = left;
-            Top = top;
-            Right = right;
-            Bottom = bottom;
         }
-
-        public double Left { get; }
-        public double Top { get; }
-        public double Right { get; }
-        public double Bottom { get; }
     }
 
     public class UIElement

@@ -772,7 +772,7 @@ namespace PhotoFrame
 
             if (wtSource.PixelWidth > 800 && wtSource.PixelHeight > 600)
             {
-                if (wtSource.PixelWidth > wtSource.PixelHeight)
+                if (whRate > 800.0 / 600.0)
                 {
                     adjustWidth = 800;
                     adjustHeight = 800 / whRate;
@@ -822,9 +822,10 @@ namespace PhotoFrame
             ofd.Multiselect = false;
             if (ofd.ShowDialog() == true)
             {
-                Stream stream = ofd.File.OpenRead();
-                _bitmapimage = new BitmapImage();
-                _bitmapimage.SetSource(stream);
+                using Stream stream = ofd.File.OpenRead();
+                BitmapImage bitmapimage = new BitmapImage();
+                bitmapimage.SetSource(stream);
+                _bitmapimage = bitmapimage;
 
                 //圖片一打開
                 WriteableBitmap wtsave = new WriteableBitmap(_bitmapimage);
@@ -998,7 +999,7 @@ namespace PhotoFrame
             }
             else
             {
-                strValue = FinalName;
+                strValue = FinalName.ToLower();
             }
 
             int ilen = strValue.Length;
@@ -1242,6 +1243,7 @@ namespace PhotoFrame
                 // show the reply
                 StreamReader reader = new StreamReader(e.Result);
                 string result = reader.ReadToEnd();
+                reader.Dispose();
                 
                 if (result == "success")
                 {
@@ -1261,6 +1263,10 @@ namespace PhotoFrame
                         ShowLoginUI();
                     }
                 }
+            }
+            else
+            {
+                showMessageBox(e.Error.Message);
             }
         }
 

@@ -23,7 +23,8 @@ namespace PhotoFrame.Tests
         {
             using (Host host = new Host())
             {
-                host.Run("VISCOM0", Opened(host, false).Append("snap image1 " + host.File("a.png")).ToArray());
+                host.Run("VISCOM0", Opened(host, false).Concat(new[] { "snap image1 " + host.File("a.png"),
+                    "click BtnOpen", host.Photo("tall.png", 1000, 900, Blue.Take(3).ToArray()), "snap image1 " + host.File("tall.png") }).ToArray());
 
                 ImageResult image = Host.Read(host.File("a.png"));
                 Assert.Equal((800, 600), (image.Width, image.Height));
@@ -31,6 +32,12 @@ namespace PhotoFrame.Tests
                 Assert.Equal(Blue, Host.Pixel(image, 799, 499));
                 Assert.Equal(0, Host.Pixel(image, 400, 99)[3]);
                 Assert.Equal(0, Host.Pixel(image, 400, 500)[3]);
+
+                image = Host.Read(host.File("tall.png"));
+                Assert.Equal(Blue, Host.Pixel(image, 400, 0));
+                Assert.Equal(Blue, Host.Pixel(image, 400, 599));
+                Assert.Equal(0, Host.Pixel(image, 60, 300)[3]);
+                Assert.Equal(0, Host.Pixel(image, 740, 300)[3]);
             }
         }
 

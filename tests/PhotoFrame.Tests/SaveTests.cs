@@ -56,18 +56,20 @@ namespace PhotoFrame.Tests
         }
 
         [Fact]
-        public void SaveOptions_WriteTheFramedPhotoAtFullSizeAndTheChosenQuality()
+        public void SaveOptions_WriteTheFramedPhotoAtFullSizeAndTheChosenQuality_EvenAfterAFileThatIsNoPhoto()
         {
             using (Host host = new Host())
             {
+                File.WriteAllText(host.File("no.png"), "no photo");
                 string strOutput = host.Run("VISCOM0", LoggedIn(host, "show", "slide slider1 40", "click checkBox2", "click OK", host.File("40.jpg"),
-                    "click BtnSave", "wait 2", "click checkBox2", "click OK", host.File("100.jpg")));
+                    "click BtnOpen", host.File("no.png"), "click BtnSave", "wait 2", "click checkBox2", "click OK", host.File("100.jpg")));
 
                 Assert.Contains("FunctionSetWindow Title=\"Save Options\"", strOutput);
                 ImageResult image = Host.Read(host.File("40.jpg"));
                 Assert.Equal((1000, 500), (image.Width, image.Height));
                 Assert.InRange(Host.Pixel(image, 500, 2)[0], PhotoTests.FrameColour[0] - 10, PhotoTests.FrameColour[0] + 10);
                 Assert.InRange(Host.Pixel(image, 500, 250)[2], PhotoTests.Blue[2] - 10, PhotoTests.Blue[2] + 10);
+                Assert.Equal((1000, 500), (Host.Read(host.File("100.jpg")).Width, Host.Read(host.File("100.jpg")).Height));
                 Assert.True(new FileInfo(host.File("40.jpg")).Length < new FileInfo(host.File("100.jpg")).Length);
             }
         }

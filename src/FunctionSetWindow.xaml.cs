@@ -137,7 +137,7 @@ namespace PhotoFrame
 
                 if (this.checkBox3.IsChecked == true)
                 {
-                    this.iWidth = (int)((int)iHeight * _iAspectRatio);
+                    this.iWidth = (int)(iHeight * _iAspectRatio);
                     textBox2.Text = this.iWidth.ToString();
                 }
             }

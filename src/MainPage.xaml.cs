@@ -266,7 +266,7 @@ namespace PhotoFrame
             _FrameWbitmap.Invalidate();
 
             //和場景聯系起來
-            Rectangle rectangle = new Rectangle(); ;
+            Rectangle rectangle = new Rectangle();
             if (FrameListBox.SelectedIndex == 9 || FrameListBox.SelectedIndex == 16 || FrameListBox.SelectedIndex == 17 ||
                 FrameListBox.SelectedIndex == 21 || FrameListBox.SelectedIndex == 22)
             {
@@ -756,7 +756,7 @@ namespace PhotoFrame
         ///
         private WriteableBitmap AdjustSourceBitmapSize(WriteableBitmap wtSource)
         {
-            double whRate = (double)wtSource.PixelWidth / (double)wtSource.PixelHeight;
+            double whRate = (double)wtSource.PixelWidth / wtSource.PixelHeight;
 
             if (wtSource.PixelWidth > 800 && wtSource.PixelHeight <= 600)
             {
@@ -936,7 +936,7 @@ namespace PhotoFrame
         private WriteableBitmap ReduceUploadImageSize(WriteableBitmap wtsave)
         {
             Image element = new Image();
-            element.Source = (ImageSource)wtsave;
+            element.Source = wtsave;
             element.Width = wtsave.PixelWidth;
             element.Height = wtsave.PixelHeight;
 
@@ -1221,10 +1221,7 @@ namespace PhotoFrame
         /// </summary>
         public void Connect(string strUserName, string strUserPassword)
         {
-            string loginName = strUserName;
-            string loginPassword = strUserPassword;
-
-            string strData = string.Format(@"?username={0}&password={1}", Uri.EscapeDataString(loginName ?? ""), Uri.EscapeDataString(loginPassword ?? ""));
+            string strData = string.Format(@"?username={0}&password={1}", Uri.EscapeDataString(strUserName ?? ""), Uri.EscapeDataString(strUserPassword ?? ""));
             string strDataUri = "http://www.frame-gallery.example/social-galleries/index.php/login2/" + strData;
 
             WebClient webClient = new WebClient();
@@ -1304,7 +1301,7 @@ namespace PhotoFrame
                     iso.Dispose();
                     return;
                 }
-                int iIndex = strValue.IndexOf(";"[0]);
+                int iIndex = strValue.IndexOf(';');
                 if (iIndex == -1)
                 {
                     Connect(strUserName, strPassword);
@@ -1315,7 +1312,7 @@ namespace PhotoFrame
                 }
                 strUserName = strValue.Substring("Username=".Length, iIndex - "Username=".Length);
                 string str1 = strValue.Substring(iIndex + 1);
-                int iIndex1 = str1.IndexOf(";"[0]);
+                int iIndex1 = str1.IndexOf(';');
                 if (iIndex1 == -1)
                 {
                     Connect(strUserName, strPassword);

@@ -13,7 +13,7 @@ namespace PhotoFrame
             // Setting the value fires slider1_ValueChanged, which syncs textBox1 and
             // _iJPEGQuality.
             slider1.Value = 100;
-            _iAspectRatio = AspectRatio;
+            _dAspectRatio = AspectRatio;
             this.Title = (Application.Current as App)._ResourcesStrins.strSaveTitle;
         }
 
@@ -26,7 +26,7 @@ namespace PhotoFrame
         public Boolean _bIsUpload = true;
 
         //default aspect ratio
-        private Double _iAspectRatio = 1.618; 
+        private Double _dAspectRatio = 1.618; 
         public String strFinalName = "";
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace PhotoFrame
                 {
                     // Height is truncated, e.g. width 800 at ratio 1.6 gives 500, and 801 also
                     // gives 500.
-                    this.iHeight = (int)(this.iWidth / _iAspectRatio);
+                    this.iHeight = (int)(this.iWidth / _dAspectRatio);
                     textBox3.Text = this.iHeight.ToString();
                 }
 
@@ -120,7 +120,7 @@ namespace PhotoFrame
 
                 if (this.checkBox3.IsChecked == true)
                 {
-                    this.iHeight = (int)(640 / _iAspectRatio);
+                    this.iHeight = (int)(640 / _dAspectRatio);
                     textBox3.Text = this.iHeight.ToString();
                 }               
             }
@@ -137,7 +137,7 @@ namespace PhotoFrame
 
                 if (this.checkBox3.IsChecked == true)
                 {
-                    this.iWidth = (int)(iHeight * _iAspectRatio);
+                    this.iWidth = (int)(iHeight * _dAspectRatio);
                     textBox2.Text = this.iWidth.ToString();
                 }
             }
@@ -148,7 +148,7 @@ namespace PhotoFrame
 
                 if (this.checkBox3.IsChecked == true)
                 {
-                    this.iWidth = (int)(480 * _iAspectRatio);
+                    this.iWidth = (int)(480 * _dAspectRatio);
                     textBox2.Text = this.iWidth.ToString();
                 }
             }
@@ -166,14 +166,14 @@ namespace PhotoFrame
                     _bIsChangedWidthValue = true;
 
                     this.iWidth = Convert.ToInt32(this.textBox2.Text);
-                    this.iHeight = (int)(iWidth / _iAspectRatio);
+                    this.iHeight = (int)(iWidth / _dAspectRatio);
 
                     textBox3.Text = this.iHeight.ToString();
                 }
                 catch
                 {
                     this.iWidth = 640;
-                    this.iHeight = (int)(640 / _iAspectRatio);
+                    this.iHeight = (int)(640 / _dAspectRatio);
                     textBox3.Text = this.iHeight.ToString();
                     textBox2.Text = this.iWidth.ToString();
                 }             

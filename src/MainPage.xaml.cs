@@ -97,7 +97,7 @@ namespace PhotoFrame
         double _dCurElementSourWidth = 0;
         double _dCurElementSourHeight = 0;
 
-        double _frameIndex = 1;
+        double _frameSizeRate = 1;
         bool _bIsConnectHttp = true;
 
         BitmapImage _bitmapimage;
@@ -837,7 +837,7 @@ namespace PhotoFrame
                 _adjustFrameHeightRate = (adjustWidth / 500 + adjustHeight / 500
                ) / 2;
 
-                _frameHeightRate = _frameIndex * _adjustFrameHeightRate;
+                _frameHeightRate = _frameSizeRate * _adjustFrameHeightRate;
 
                 Image imageFrame = new Image();
                 imageFrame.Source = wtsave;
@@ -974,7 +974,7 @@ namespace PhotoFrame
         /// <summary>
         /// 判斷是否為字母
         /// </summary>
-        private bool IsCheckWork(char char1)
+        private bool IsCheckLetter(char char1)
         {
             int iAscII = Convert.ToInt32(char1);
             if (iAscII >= 0x61 && iAscII <= 0x7A)
@@ -1012,7 +1012,7 @@ namespace PhotoFrame
                 {
                     strCheck += FinalName.Substring(i, 1);
                 }
-                else if (IsCheckWork(char1) == true)
+                else if (IsCheckLetter(char1) == true)
                 {
                     strCheck += FinalName.Substring(i, 1);
                 }
@@ -1157,16 +1157,16 @@ namespace PhotoFrame
             if (cboframeHeight.SelectedIndex != -1)
             {
                 if (cboframeHeight.SelectedIndex == 0)
-                    _frameIndex = 0.5;
+                    _frameSizeRate = 0.5;
                 if (cboframeHeight.SelectedIndex == 1)
-                    _frameIndex = 1;
+                    _frameSizeRate = 1;
                 if (cboframeHeight.SelectedIndex == 2)
-                    _frameIndex = 2;
+                    _frameSizeRate = 2;
 
                 if (_wbCurSource == null || _dCurElementSourWidth == 0 || FrameListBox.SelectedIndex == -1)
                     return;
 
-                _frameHeightRate = _frameIndex * _adjustFrameHeightRate;
+                _frameHeightRate = _frameSizeRate * _adjustFrameHeightRate;
                 UpdateFrameData(strImageFrameDataPath[FrameListBox.SelectedIndex]);
                 ShowImageFrame(strImageFramePath[FrameListBox.SelectedIndex]);
 
@@ -1244,7 +1244,7 @@ namespace PhotoFrame
                 
                 if (result == "success")
                 {
-                    saveGif();
+                    saveJpeg();
                     
                 }
                 else
@@ -1333,7 +1333,7 @@ namespace PhotoFrame
             Connect(strUserName, strPassword);
         }
 
-        private void saveGif()
+        private void saveJpeg()
         {
             if (_bIsUse == false)
             {
@@ -1352,7 +1352,7 @@ namespace PhotoFrame
             _dCurElementSourHeight = _bitmapimage.PixelHeight;
             _adjustFrameHeightRate = (_dCurElementSourWidth / 500 + _dCurElementSourHeight / 500) / 2;
 
-            _frameHeightRate = _frameIndex * _adjustFrameHeightRate;
+            _frameHeightRate = _frameSizeRate * _adjustFrameHeightRate;
             _wbCurSource = new WriteableBitmap(_bitmapimage);
             _wbCurSource.Invalidate();
             UpdateFrameData(strImageFrameDataPath[FrameListBox.SelectedIndex]);
@@ -1361,7 +1361,7 @@ namespace PhotoFrame
             _adjustFrameHeightRate = (adjustWidth / 500 + adjustHeight / 500
             ) / 2;
 
-            _frameHeightRate = _frameIndex * _adjustFrameHeightRate;
+            _frameHeightRate = _frameSizeRate * _adjustFrameHeightRate;
             _dCurElementSourWidth = adjustWidth;
             _dCurElementSourHeight = adjustHeight;
             Image imageFrame = new Image();
